@@ -4,6 +4,7 @@ using System.Linq;
 using System.IO;
 
 using System.Runtime.InteropServices;
+using System.Runtime.Serialization;
 
 using System.Resources;
 using System.Collections;
@@ -12,6 +13,8 @@ using System.Windows.Forms;
 
 public class WinAPI
 {
+    public const int SPI_SETDESKWALLPAPER = 20;
+
     //for setting wallpaper
     [DllImport("user32.dll", CharSet = CharSet.Auto)]
     public static extern int SystemParametersInfo(int uAction, int uParam, string lpvParam, int fuWinIni);
@@ -30,6 +33,7 @@ public class WallpaperImage
 public class WallpaperImages
 {
     private ArrayList m_images;
+    [NonSerialized] // System.Random is not serializable on every runtime
     private Random rand;
     private int lastImage;
 
@@ -38,6 +42,12 @@ public class WallpaperImages
         m_images = new ArrayList();
         rand = new Random(DateTime.Now.Millisecond);
         lastImage = -1;
+    }
+
+    [OnDeserialized]
+    private void OnDeserialized(StreamingContext context)
+    {
+        rand = new Random(DateTime.Now.Millisecond);
     }
 
     public void ClearImages()
