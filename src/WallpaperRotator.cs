@@ -406,6 +406,7 @@ public class CWallpaperDialog : System.Windows.Forms.Form
 		// Initialize rotation timer
 		this.timer = new System.Timers.Timer() ;
 		this.timer.Elapsed +=new System.Timers.ElapsedEventHandler(this.OnElapsedTime);
+		this.timer.SynchronizingObject = this; // raise it on the dialog's thread
 
 		// Configure the hotkey
 		String defKey = RegistrySettings.GetString("Hotkey", "");
@@ -746,6 +747,7 @@ public class CWallpaperDialog : System.Windows.Forms.Form
 
 				// Save image as bitmap
 				img.Save( tempFile, myImageCodecInfo, null);
+				img.Dispose();
 
 				// Set screen background
 				WinAPI.SystemParametersInfo( WinAPI.SPI_SETDESKWALLPAPER, 
@@ -880,8 +882,12 @@ public class CWallpaperDialog : System.Windows.Forms.Form
 				if (new FileInfo(image.Fullpath).Exists)
 				{
 					Image	img = Image.FromFile(image.Fullpath);
+					Image	full = img, previous = this.pbPreview.Image;
 					img = img.GetThumbnailImage(pbPreview.Width, pbPreview.Height, null, new System.IntPtr());
 					this.pbPreview.Image = img;
+					full.Dispose();
+					if (previous != null)
+						previous.Dispose();
 				}
 			}
 		}

@@ -140,12 +140,16 @@ public class JobTests
 	{
 		Ui.Run(delegate
 		{
-			Ui.SaveList(Ui.Image("red.bmp"));
+			Ui.SaveList(Ui.Image("red.bmp"), Ui.Image("blue.jpg"));
 			CWallpaperDialog dlg = Ui.Open();
 
 			Ui.Field<ListBox>(dlg, "lbImages").SelectedIndex = 0;
+			System.Drawing.Image first = Ui.Field<PictureBox>(dlg, "pbPreview").Image;
+			Assert.NotNull(first);
 
-			Assert.NotNull(Ui.Field<PictureBox>(dlg, "pbPreview").Image);
+			Ui.Field<ListBox>(dlg, "lbImages").SelectedIndex = 1;
+			Assert.NotSame(first, Ui.Field<PictureBox>(dlg, "pbPreview").Image);
+			Assert.Throws<ArgumentException>(delegate { return first.Width; }); // the previous preview is released
 		});
 	}
 
@@ -178,8 +182,10 @@ public class JobTests
 			Assert.Equal("Stop", Ui.Field<Button>(dlg, "bStart").Text);
 			Assert.Equal(60000.0, timer.Interval);
 
+			bool offThread = true;
+			timer.Elapsed += delegate { offThread = dlg.InvokeRequired; };
 			timer.Interval = 100;
-			Assert.True(Ui.WaitFor(delegate { return Ui.Wallpaper() == red; }));
+			Assert.True(Ui.WaitFor(delegate { return Ui.Wallpaper() == red && !offThread; })); // on the dialog's thread
 
 			Ui.Click(dlg, "bStart");
 			Assert.Equal("Start", Ui.Field<Button>(dlg, "bStart").Text);

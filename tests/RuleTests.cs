@@ -16,10 +16,12 @@ public class RuleTests
 		list.AddImage(Ui.Entry("until soon", "00:00:00", DateTime.Now.AddSeconds(2).ToString("HH:mm:ss")));
 		list.AddImage(Ui.Entry("past", "00:00:00", DateTime.Now.AddSeconds(-2).ToString("HH:mm:ss")));
 		list.AddImage(Ui.Entry("later", DateTime.Now.AddSeconds(2).ToString("HH:mm:ss"), "23:59:59"));
+		list.AddImage(Ui.Entry("overnight", DateTime.Now.AddMinutes(2).ToString("HH:mm:ss"), DateTime.Now.AddMinutes(1).ToString("HH:mm:ss")));
+		list.AddImage(Ui.Entry("overnight, not now", DateTime.Now.AddSeconds(2).ToString("HH:mm:ss"), DateTime.Now.AddSeconds(-2).ToString("HH:mm:ss")));
 
 		string[] texts = Array.ConvertAll(list.GetAllInTimeRange(), delegate(WallpaperImage i) { return i.Fullpath; });
 
-		Assert.Equal(new string[] { "day", "from now", "until soon" }, texts);
+		Assert.Equal(new string[] { "day", "from now", "until soon", "overnight" }, texts);
 	}
 
 	[Fact]

@@ -142,7 +142,8 @@ public class WallpaperImages
             int c1 = TimeSpan.Compare(image.StartTime.TimeOfDay, now);
             int c2 = TimeSpan.Compare(image.EndTime.TimeOfDay, now);
 
-            if (c1 <= 0 && c2 >= 0)
+            // a range whose end comes before its start runs past midnight
+            if (TimeSpan.Compare(image.StartTime.TimeOfDay, image.EndTime.TimeOfDay) <= 0 ? (c1 <= 0 && c2 >= 0) : (c1 <= 0 || c2 >= 0))
                 imageList.Add(image);
         }
 
