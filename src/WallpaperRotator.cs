@@ -608,7 +608,7 @@ public class CWallpaperDialog : System.Windows.Forms.Form
 	{
 		if (this.timer.Enabled == false)
 		{
-			this.timer.Interval = (60 * 1000) * (int)RegistrySettings.GetNumber("ChangeFreq", 1);
+			this.timer.Interval = (60 * 1000) * RegistrySettings.GetNumber("ChangeFreq", 1);
 			this.timer.AutoReset = true;
 			this.timer.Start();
 			this.bStart.Text = "Stop";

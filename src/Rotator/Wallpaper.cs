@@ -200,7 +200,7 @@ public class WallpaperImages
 
                 // always return the random selection if we didn't reset the lastImage to -1 value
                 if (lastImage != -1 && images[lastImage] != null)
-                    return (String)images[lastImage].Fullpath;
+                    return images[lastImage].Fullpath;
 
             }
             else
