@@ -163,7 +163,7 @@ public class WallpaperImages
                 int iimg = -1;
 
                 // find a random file to change the wallpaper and going on
-                Boolean reset = false; // set once an image whose file exists has been found
+                Boolean found = false; // set once an image whose file exists has been found
                 int counter = 0; // a cheap way to handle this infinite (or really hard to get out of) loop condition
 
                 do // repeat until we found an image to show as wallpaper
@@ -185,7 +185,7 @@ public class WallpaperImages
                     {
                         FileInfo f = new FileInfo(images[lastImage].Fullpath);
                         if (f.Exists) // check if the file exists and stop searching
-                            reset = true;
+                            found = true;
                     }
 
                     counter++; // increment to counter
@@ -196,7 +196,7 @@ public class WallpaperImages
                         break;
                     }
                 }
-                while (!reset);
+                while (!found);
 
                 // always return the random selection if we didn't reset the lastImage to -1 value
                 if (lastImage != -1 && images[lastImage] != null)
